@@ -27,6 +27,17 @@ public class AdsManager : MonoBehaviour {
 
     void Start () {
        RequestBanner();
+       RequestFullScreenAd();
+
+       rewardBasedVideo = RewardBasedVideoAd.Instance;
+       rewardBasedVideo.OnAdLoaded += HandleRewardBasedVideoLoaded;
+       rewardBasedVideo.OnAdFailedToLoad += HandleRewardBasedVideoFailedToLoad;
+       rewardBasedVideo.OnAdOpening += HandleRewardBasedVideoOpened;
+       rewardBasedVideo.OnAdStarted += HandleRewardBasedVideoStarted;
+       rewardBasedVideo.OnAdClosed += HandleRewardBasedVideoClosed;
+       rewardBasedVideo.OnAdRewarded += HandleRewardBasedVideoRewarded;
+       rewardBasedVideo.OnAdLeavingApplication += HandleRewardBasedVideoLeftApplication;
+       RequestRewardBasedVideo();
     }
 
     void Update() {
@@ -101,6 +112,7 @@ public class AdsManager : MonoBehaviour {
 
     public void HandleRewardBasedVideoClosed(object sender, EventArgs args) {
         print("HandleRewardBasedVideoClosed event received");
+        RequestRewardBasedVideo();
     }
 
     public void HandleRewardBasedVideoRewarded(object sender, Reward args) {

@@ -118,6 +118,8 @@ public class Ball : MonoBehaviour {
          // A dark piece hit after release, while primoTocco is still set, ends the run at once.
          if(other.gameObject.tag == "Enemy" && rb.velocity.y <= 0 && Input.touchCount == 0 && primoTocco)
         {
+            // BallEnd restores the saved speed, so it is saved here too.
+            tempRotationSpeed = myConeBehaviour.rotationSpeed;
             BallEnd();
         }
 

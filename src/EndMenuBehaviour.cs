@@ -44,7 +44,7 @@ public class EndMenuBehaviour : MonoBehaviour {
     /// </summary>
     private void OnEnable()
     {
-        time = 0;
+        time = 4;
 
        
         rewadedGameObject.SetActive(true);
