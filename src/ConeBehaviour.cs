@@ -117,8 +117,8 @@ public class ConeBehaviour : MonoBehaviour {
 
        
 
-        // mapList needs an entry for every reachable level; there is no wrap-around.
-        map = mapList[level];
+        // Past the last map, the maps start again from the first.
+        map = mapList[level % mapList.Length];
 
         level1.text = level.ToString();
         level2.text = (level + 1).ToString();
@@ -262,9 +262,9 @@ public class ConeBehaviour : MonoBehaviour {
         }
 
 
-        firstDistance = Vector2.Distance(new Vector2(0f, ball.transform.position.y), new Vector2(0f, CylinderMini.transform.position.y));
-
         ball.gameObject.transform.position = new Vector3(ball.transform.position.x, g[map.height - 1].transform.position.y + 3, ball.transform.position.z);
+
+        firstDistance = Vector2.Distance(new Vector2(0f, ball.transform.position.y), new Vector2(0f, CylinderMini.transform.position.y));
 
 
         ball.gameObject.SetActive(true);

@@ -188,6 +188,10 @@ public class GameTests
         Assert.All(Rings(), r => Assert.Equal(3, r.childs.Length));
         Assert.Equal(Y(s.Ball) + 5, Y(s.MainCamera), 3);
         Assert.True(s.TarePanel.active);
+
+        // Past the last map the first is built again.
+        s = StartMaps(1, "....");
+        Until(s, "hold 1", () => s.Level.text == "1");
     }
 
     [Fact]
