@@ -67,7 +67,7 @@ public class ConeBehaviour : MonoBehaviour {
         // Ball sets rotationSpeed to 0 during the death delay.
         transform.eulerAngles += new Vector3(0, Time.deltaTime * rotationSpeed, 0);
 
-        if (ball.gameObject)
+        if (ball)
         {
             // Fill is 1 at the bottom cylinder and 0 at the start distance. Example: firstDistance
             // 30 with the ball 12 above gives 0.6.
@@ -100,7 +100,7 @@ public class ConeBehaviour : MonoBehaviour {
        
 
         // The ball stays inactive while rings are rebuilt, so it gets no trigger events from them.
-        ball.gameObject.SetActive(false);
+        ball.SetActive(false);
         rotationSpeed = rotationSpeedApp;
 
         level = PlayerPrefs.GetInt("lavel", 0);
@@ -201,7 +201,7 @@ public class ConeBehaviour : MonoBehaviour {
         // Old rings are destroyed before the array is replaced. On the first build g is empty.
         for (int i2 = 0; i2 < g.Length; i2++)
         {
-            Destroy(g[i2].gameObject);
+            Destroy(g[i2]);
         }
 
 
@@ -262,12 +262,12 @@ public class ConeBehaviour : MonoBehaviour {
         }
 
 
-        ball.gameObject.transform.position = new Vector3(ball.transform.position.x, g[map.height - 1].transform.position.y + 3, ball.transform.position.z);
+        ball.transform.position = new Vector3(ball.transform.position.x, g[map.height - 1].transform.position.y + 3, ball.transform.position.z);
 
         firstDistance = Vector2.Distance(new Vector2(0f, ball.transform.position.y), new Vector2(0f, CylinderMini.transform.position.y));
 
 
-        ball.gameObject.SetActive(true);
+        ball.SetActive(true);
 
         // The camera tagged MainCamera must carry CameraBehaviour.
         GameObject.FindGameObjectWithTag("MainCamera").GetComponent<CameraBehaviour>().ReSetPosition(ball.transform.position.y);

@@ -12,13 +12,13 @@ public class TareBehaviour : MonoBehaviour {
         // "tare" set to 1 stops ConeBehaviour from showing this panel again.
         PlayerPrefs.SetInt("tare", 1);
         Application.OpenURL("https://play.google.com/store/apps/details?hl=en&id=com.example.stackgame");
-        ( transform).gameObject.SetActive(false);
+        gameObject.SetActive(false);
 
     }
 
     public void CloseApp()
     {
-        (transform).gameObject.SetActive(false);
+        gameObject.SetActive(false);
 
         // The panel returns after the next level-up.
         PlayerPrefs.SetInt("tareLevel", 0);

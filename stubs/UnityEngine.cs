@@ -68,7 +68,6 @@ public class GameObject : Object
         Engine.scene.Add(this);
     }
 
-    public GameObject gameObject => this;
     public bool active => activeSelf && (transform.parent == null || transform.parent.gameObject.active);
 
     public void SetActive(bool value)
