@@ -88,7 +88,7 @@ public class Ball : MonoBehaviour {
         }
         else if (deth)
         {
-            rb.velocity = new Vector3(0, jumpSpeed, 0); ;
+            rb.velocity = new Vector3(0, jumpSpeed, 0);
             deth = false;
             dethTime = 0;
             primoTocco = false;
