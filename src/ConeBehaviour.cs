@@ -284,8 +284,7 @@ public class ConeBehaviour : MonoBehaviour {
 
     private Color32 GetColor(int x, int y)
     {
-        Color32 c = colorMap.GetPixel(x, y);
-        return new Color32(c.r, c.g, c.b, c.a);
+        return colorMap.GetPixel(x, y);
     }
 
     /// <summary>
