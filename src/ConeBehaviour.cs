@@ -25,7 +25,7 @@ public class ConeBehaviour : MonoBehaviour {
     [SerializeField] private GameObject coneObjest;
     [SerializeField] private float y_lenth;
 
-    private GameObject[] g = new GameObject[0];
+    private GameObject[] rings = new GameObject[0];
 
     [SerializeField] private GameObject point;
 
@@ -188,24 +188,24 @@ public class ConeBehaviour : MonoBehaviour {
 
         // One colour-map row per level: columns 0 and 1 are the ring gradient ends, and columns 2
         // and 3 are the sky. colorMap needs at least 4 columns.
-        int i = Random.Range(0, colorMap.height);
+        int colorRow = Random.Range(0, colorMap.height);
 
-        sky.material.SetColor("_ColorA", GetColor(2, i));
-        sky.material.SetColor("_ColorB", GetColor(3, i));
+        sky.material.SetColor("_ColorA", GetColor(2, colorRow));
+        sky.material.SetColor("_ColorB", GetColor(3, colorRow));
 
 
         // Randomly flips the gradient direction.
         int order = Random.Range(0, 2);
 
 
-        // Old rings are destroyed before the array is replaced. On the first build g is empty.
-        for (int i2 = 0; i2 < g.Length; i2++)
+        // Old rings are destroyed before the array is replaced. On the first build there are none.
+        for (int row = 0; row < rings.Length; row++)
         {
-            Destroy(g[i2]);
+            Destroy(rings[row]);
         }
 
 
-        g = new GameObject[map.height];
+        rings = new GameObject[map.height];
 
 
         point.transform.position = new Vector3(0, point.transform.position.y - distance, 0);
@@ -215,45 +215,45 @@ public class ConeBehaviour : MonoBehaviour {
 
 
 
-        for (int i2 = 0; i2 < map.height; i2++)
+        for (int row = 0; row < map.height; row++)
         {
 
             point.transform.position = new Vector3(0, point.transform.position.y + distance, 0);
 
 
-            g[i2] = Instantiate<GameObject>(coneObjest, point.transform.position, transform.rotation);
+            rings[row] = Instantiate<GameObject>(coneObjest, point.transform.position, transform.rotation);
 
-            g[i2].transform.parent = transform;
+            rings[row].transform.parent = transform;
 
             // y_rot is never reset, so each rebuild continues the twist of the previous level.
             y_rot += y_rotation;
 
-            g[i2].transform.eulerAngles += new Vector3(0, y_rot, 0);
+            rings[row].transform.eulerAngles += new Vector3(0, y_rot, 0);
 
-            Color32 c;
+            Color32 ringColor;
 
 
             // The fraction runs from 0 to just under 1. For example, 10 rows give 0.0 to 0.9.
             if (order == 0)
-                c = Color32.Lerp(GetColor(0, i), GetColor(1, i), (float)i2 / map.height);
+                ringColor = Color32.Lerp(GetColor(0, colorRow), GetColor(1, colorRow), (float)row / map.height);
             else
-                c = Color32.Lerp(GetColor(1, i), GetColor(0, i), (float)i2 / map.height);
+                ringColor = Color32.Lerp(GetColor(1, colorRow), GetColor(0, colorRow), (float)row / map.height);
             
 
-            for (int i3 = 0; i3 < map.width; i3++)
+            for (int column = 0; column < map.width; column++)
             {
-                Color32 c2 = map.GetPixel(i3, i2);
+                Color32 pixel = map.GetPixel(column, row);
 
-               // Pixel (i3, i2) is bar i3 of ring i2, with row 0 at the bottom. Each prefab needs
+               // Each row is a ring, with row 0 at the bottom, and each column a bar. Each prefab needs
                // at least map.width bars.
-               g[i2].GetComponentInChildren<BarContainer>().childs[i3].GetComponent<Renderer>().material.color = c;
+               rings[row].GetComponentInChildren<BarContainer>().childs[column].GetComponent<Renderer>().material.color = ringColor;
 
 
                 // Only the red channel is checked. GetPixel needs the map texture to be readable.
-                if (c2.r == 255)
+                if (pixel.r == 255)
                 {
-                    g[i2].GetComponentInChildren<BarContainer>().childs[i3].GetComponent<Renderer>().material.color = Color.black;
-                    g[i2].GetComponentInChildren<BarContainer>().childs[i3].gameObject.tag = "Enemy";
+                    rings[row].GetComponentInChildren<BarContainer>().childs[column].GetComponent<Renderer>().material.color = Color.black;
+                    rings[row].GetComponentInChildren<BarContainer>().childs[column].gameObject.tag = "Enemy";
                 }
 
             }
@@ -262,7 +262,7 @@ public class ConeBehaviour : MonoBehaviour {
         }
 
 
-        ball.transform.position = new Vector3(ball.transform.position.x, g[map.height - 1].transform.position.y + 3, ball.transform.position.z);
+        ball.transform.position = new Vector3(ball.transform.position.x, rings[map.height - 1].transform.position.y + 3, ball.transform.position.z);
 
         firstDistance = Vector2.Distance(new Vector2(0f, ball.transform.position.y), new Vector2(0f, CylinderMini.transform.position.y));
 
