@@ -20,7 +20,7 @@ public class CameraBehaviour : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if(ball.transform.position.y + y < transform.position.y)
+		if(ball.position.y + y < transform.position.y)
         {
             Vector3 nextPosition = new Vector3(transform.position.x, ball.position.y + y, transform.position.z);
             transform.position = Vector3.SmoothDamp(transform.position, nextPosition, ref velocity, smoothTime);
@@ -33,7 +33,7 @@ public class CameraBehaviour : MonoBehaviour {
     /// </summary>
     public void ReSetPosition(float yPos)
     {
-        ball.transform.position = new Vector3(ball.transform.position.x, yPos, ball.transform.position.z);
+        ball.position = new Vector3(ball.position.x, yPos, ball.position.z);
         transform.position = new Vector3(transform.position.x, yPos + y, transform.position.z) ;
     }
 

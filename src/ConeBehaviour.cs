@@ -221,7 +221,7 @@ public class ConeBehaviour : MonoBehaviour {
             point.transform.position = new Vector3(0, point.transform.position.y + distance, 0);
 
 
-            rings[row] = Instantiate<GameObject>(coneObjest, point.transform.position, transform.rotation);
+            rings[row] = Instantiate(coneObjest, point.transform.position, transform.rotation);
 
             rings[row].transform.parent = transform;
 
